@@ -411,8 +411,8 @@ namespace CVTOOLSUtils
                             System.Drawing.Imaging.ImageLockMode.WriteOnly, this.image.PixelFormat);
 
                         CopyMemory(bmdata.Scan0, (IntPtr)pdata, (uint)this.imageSize);
-                        // Swaps bytes 0 and 2 of every 3-byte pixel for any depth above 1. It
-                        // steps 3 bytes per pixel even for depth 4.
+                        // Swaps bytes 0 and 2 of every pixel for any depth above 1, stepping by
+                        // the image depth.
                         if (imageDepth > 1) this.invertComponents(bmdata.Scan0, this.imageWidth, this.imageHeight, this.imageStep);
 
                         this.image.UnlockBits(bmdata);
@@ -552,7 +552,7 @@ namespace CVTOOLSUtils
                         burst = *ptr_aux;
                         *ptr_aux = *(ptr_aux + 2);
                         *(ptr_aux + 2) = burst;
-                        ptr_aux += 3;
+                        ptr_aux += this.imageDepth;
                     }
                 }
             }
