@@ -286,4 +286,46 @@ namespace CVTOOLSUtils
         public cv360_polyview_sector[] lateral_sectors;
         public cv360_polyview_central_sector central_sector;
     }
+
+    public enum ker3x3_type
+    {
+    }
+
+    public struct tsl_parameters
+    {
+    }
+
+    public struct tsl_mcell
+    {
+    }
+
+    public struct cvpm_learn_parameters
+    {
+    }
+
+    /// <summary>
+    /// Passed by value to the matching functions: poses scoring below min_score are dropped, and
+    /// at most max_n_matches are kept, best first.
+    /// </summary>
+    public struct cvpm_match_parameters
+    {
+        public double min_score;
+        public Int32 max_n_matches;
+    }
+
+    public struct cvtc_calibration_parameters
+    {
+    }
+
+    public struct cvph_intrinsic_calib_data
+    {
+    }
+
+    public struct cvph_perspective_calibration_parameters
+    {
+    }
+
+    public struct cvph_perspective_calib_data
+    {
+    }
 }
