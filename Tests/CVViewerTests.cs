@@ -22,7 +22,7 @@ namespace CVTOOLS.Tests
             OnMouseMove(new MouseEventArgs(MouseButtons.Left, 0, x1, y1, 0));
             OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, x1, y1, 0));
         }
-        public Bitmap Paint()
+        public Bitmap Shot()
         {
             Bitmap b = new Bitmap(Width, Height);
             using (Graphics g = Graphics.FromImage(b)) OnPaint(new PaintEventArgs(g, ClientRectangle));
@@ -35,7 +35,7 @@ namespace CVTOOLS.Tests
         // A 200x100 image in a 400x300 control: scale 2, centred vertically.
         static readonly double[] Fit = { 2, 0, 0, 0, 2, 50, 0, 0, 1 };
 
-        public static void AssertMatrix(double[] expected, double[] actual)
+        internal static void AssertMatrix(double[] expected, double[] actual)
         {
             for (int i = 0; i < expected.Length; i++) Assert.Equal(expected[i], actual[i], 9);
         }
@@ -184,18 +184,18 @@ namespace CVTOOLS.Tests
             Assert.True(viewer.SetEdgesData(3, 1, uu, vv, lengths));
             viewer.Key('+');
             Point onEdge = ControlOf(viewer, 30, 10), onOtherEdge = ControlOf(viewer, 50, 25);
-            Bitmap shot = viewer.Paint();
+            Bitmap shot = viewer.Shot();
             Assert.True(IsLime(shot.GetPixel(onEdge.X, onEdge.Y)));
             Assert.True(IsLime(shot.GetPixel(onOtherEdge.X, onOtherEdge.Y)));
             Assert.False(IsLime(shot.GetPixel(onEdge.X, onEdge.Y + 10)));
 
             viewer.ResetEdgesData();
-            Assert.False(IsLime(viewer.Paint().GetPixel(onEdge.X, onEdge.Y)));
+            Assert.False(IsLime(viewer.Shot().GetPixel(onEdge.X, onEdge.Y)));
 
             viewer.SetEdgesData(3, 1, uu, vv, lengths);
             viewer.Image = new Bitmap(200, 100);
             Assert.Equal(0, viewer.numEdges);
-            Assert.False(IsLime(viewer.Paint().GetPixel(onEdge.X, onEdge.Y)));
+            Assert.False(IsLime(viewer.Shot().GetPixel(onEdge.X, onEdge.Y)));
         }
     }
 }

@@ -83,7 +83,7 @@ namespace CVTOOLS.Tests
         public class ViewerProbe : PMViewerSample
         {
             public ViewerProbe() { Size = new Size(400, 300); }
-            public Bitmap Paint()
+            public Bitmap Shot()
             {
                 Bitmap b = new Bitmap(Width, Height);
                 using (Graphics g = Graphics.FromImage(b)) OnPaint(new System.Windows.Forms.PaintEventArgs(g, ClientRectangle));
@@ -108,7 +108,7 @@ namespace CVTOOLS.Tests
             viewer.SetModelEdgesData(new double[] { -5, 5 }, new double[] { 0, 0 }, new[] { 2 }, 1, 2,
                                      new cv_roi { u0 = -10, v0 = -6, width = 21, height = 13 });
             viewer.Matches = new List<PMMatch> { Match(0, 40, 30, 1.0), Match(Math.PI / 2, 140, 40, 0.5) };
-            Bitmap shot = viewer.Paint();
+            Bitmap shot = viewer.Shot();
 
             // Left side of the first outline at image (30, 30); the second is turned, so its
             // top side (v0 = -6) lies at image u = 140 + 6.
