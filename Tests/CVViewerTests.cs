@@ -197,5 +197,15 @@ namespace CVTOOLS.Tests
             Assert.Equal(0, viewer.numEdges);
             Assert.False(IsLime(viewer.Shot().GetPixel(onEdge.X, onEdge.Y)));
         }
+
+        [Fact]
+        public void PaintEnd_IsRaisedOnceAPaint()
+        {
+            ViewerProbe viewer = WithImage();
+            int ended = 0;
+            viewer.PaintEnd += () => ended++;
+            viewer.Shot();
+            Assert.Equal(1, ended);
+        }
     }
 }

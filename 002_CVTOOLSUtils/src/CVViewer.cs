@@ -11,7 +11,8 @@ using System.Windows;
 namespace CVTOOLSUtils
 {
     /// <summary>
-    /// Raised by nothing shown in this file; subscribers attach through CVViewer.PaintEnd.
+    /// Raised by CVViewer.OnPaint through CVViewer.PaintEnd, once each paint has drawn the image
+    /// and its edges.
     /// </summary>
     public delegate void PaintEndDelegate();
 
@@ -708,6 +709,7 @@ namespace CVTOOLSUtils
                         cy1 = 0.0;
                     }
                 }
+                if (this.PaintEnd != null) this.PaintEnd();
             }
             catch (Exception)
             {
