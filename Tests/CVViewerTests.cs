@@ -63,6 +63,13 @@ namespace CVTOOLS.Tests
 
             viewer.Image = new Bitmap(100, 150);
             AssertMatrix(new double[] { 2, 0, 100, 0, 2, 0, 0, 0, 1 }, viewer.Hi2c());
+
+            // a format the viewer doesn't handle is refused, and the shown image stays whole
+            Bitmap shown = viewer.Image;
+            Assert.Throws<ArgumentException>(() => viewer.Image = new Bitmap(10, 10, PixelFormat.Format16bppRgb565));
+            Assert.Same(shown, viewer.Image);
+            viewer.Image = new Bitmap(200, 100);
+            AssertMatrix(Fit, viewer.Hi2c());
         }
 
         [Fact]
@@ -76,16 +83,24 @@ namespace CVTOOLS.Tests
             Assert.Equal(Color.FromArgb(120, 120, 120).ToArgb(), viewer.Image.Palette.Entries[120].ToArgb());
             Assert.Equal(Color.FromArgb(250, 250, 250).ToArgb(), viewer.Image.GetPixel(3, 0).ToArgb());
             Assert.Equal(Color.FromArgb(20, 20, 20).ToArgb(), viewer.Image.GetPixel(1, 1).ToArgb());
+
+            // same size with padded rows: the new step is used
+            viewer.SetImageData(new byte[] { 1, 2, 3, 4, 0, 0, 0, 0, 5, 6, 7, 8, 0, 0, 0, 0 }, 4, 2, 1, 8, cv_pixel_format.GRAYSCALE);
+            Assert.Equal(Color.FromArgb(5, 5, 5).ToArgb(), viewer.Image.GetPixel(0, 1).ToArgb());
+
+            // a depth it can't show drops the image instead of keeping it over a freed buffer
+            viewer.SetImageData(new byte[16], 4, 2, 2, 8, cv_pixel_format.UNDEFINED);
+            Assert.Null(viewer.Image);
         }
 
-        static byte[] RgbaThirds()
+        static byte[] RgbaThirds(cv_pixel_format format = cv_pixel_format.RGBA_32)
         {
             byte[] data = new byte[40 * 30 * 4];
             for (int v = 0; v < 30; v++)
                 for (int u = 0; u < 40; u++)
                 {
                     int i = (v * 40 + u) * 4;
-                    data[i + u * 3 / 40] = 255;
+                    data[i + (format == cv_pixel_format.BGRA_32 ? 2 - u * 3 / 40 : u * 3 / 40)] = 255;
                     data[i + 3] = 255;
                 }
             return data;
@@ -102,11 +117,13 @@ namespace CVTOOLS.Tests
                 }
         }
 
-        [Fact]
-        public void SetImageData_ShowsRgba32InItsColours()
+        [Theory]
+        [InlineData(cv_pixel_format.RGBA_32)]
+        [InlineData(cv_pixel_format.BGRA_32)]
+        public void SetImageData_Shows32BitInItsColours(cv_pixel_format format)
         {
             ViewerProbe viewer = new ViewerProbe();
-            viewer.SetImageData(RgbaThirds(), 40, 30, 4, 160, cv_pixel_format.RGBA_32);
+            viewer.SetImageData(RgbaThirds(format), 40, 30, 4, 160, format);
             AssertThirds(viewer.Image);
         }
 
@@ -168,6 +185,11 @@ namespace CVTOOLS.Tests
 
             viewer.Size = new Size(200, 300);
             AssertMatrix(new double[] { 1, 0, 0, 0, 1, 100, 0, 0, 1 }, viewer.Hi2c());
+
+            // a minimised window leaves the control with no area; restoring it fits again
+            viewer.Size = new Size(0, 0);
+            viewer.Size = new Size(400, 300);
+            AssertMatrix(Fit, viewer.Hi2c());
         }
 
         static bool IsLime(Color c) { return c.G > 200 && c.R < 60 && c.B < 60; }

@@ -189,6 +189,7 @@ namespace CVTOOLSExample03 {
             if (disposing && (components != null)) {
                 components.Dispose();
             }
+            if (disposing) modelPen.Dispose();
             base.Dispose(disposing);
         }
 

@@ -432,12 +432,13 @@ namespace CVTOOLSUtils
             byte* image_in,
             int width_in, int height_in, int step_in, cvip_connectivity connectivity_in, ref cv_roi roi_in);
         /// <summary>
-        /// The managed bool[] is not blittable: by default each element is marshalled as a 4-byte
-        /// Win32 BOOL into a temporary buffer. So this overload hands the native side a different
-        /// layout from the bool* overload above, which passes 1-byte values as they lie in memory.
+        /// The managed bool[] is not blittable, so its elements are marshalled as 1-byte values,
+        /// the same layout that the bool* overload above passes as it lies in memory. Mono 6.8
+        /// ignores ArraySubType for bool arrays and still passes 4-byte values.
         /// </summary>
         [DllImport("CVTOOLSlib.dll")]
-        public static extern cv_return CVIP_CCLabel_bool(int ip_ind_in, int[] ccmap_out, bool[] bin_image_in, 
+        public static extern cv_return CVIP_CCLabel_bool(int ip_ind_in, int[] ccmap_out,
+            [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.I1)] bool[] bin_image_in, 
             byte[] image_in, int width_in, int height_in, int step_in, 
             cvip_connectivity connectivity_in, ref cv_roi roi_in);
         /// <summary>

@@ -353,8 +353,8 @@ namespace CVTOOLSUtils
         /// <summary>
         /// Copies caller pixel data into an unmanaged buffer that backs the displayed Bitmap,
         /// marshalling to the UI thread if needed. The buffer and Bitmap are rebuilt only when
-        /// width, height or depth change, and data must hold at least imstep * imheight bytes.
-        /// Exceptions are swallowed.
+        /// width, height, depth or row step change, and data must hold at least imstep * imheight
+        /// bytes. Exceptions are swallowed.
         /// </summary>
         public unsafe void SetImageData(byte[] data, int imwidth, int imheight,
             int imdepth, int imstep, cv_pixel_format pix_format)
@@ -371,9 +371,7 @@ namespace CVTOOLSUtils
                 {
                     bool needFit = false;
                     if (data == null) return;
-                    // imstep is not compared here, so a changed stride with the same size keeps
-                    // the old buffer and the old imageSize.
-                    if (imwidth != this.imageWidth || imheight != this.imageHeight || imdepth != this.imageDepth)
+                    if (imwidth != this.imageWidth || imheight != this.imageHeight || imdepth != this.imageDepth || imstep != this.imageStep)
                     {
                         // first free previously allocated memory.
                         if (this.imageData != IntPtr.Zero)
@@ -386,8 +384,8 @@ namespace CVTOOLSUtils
                         this.imageStep = imstep;
                         this.imageSize = this.imageStep * this.imageHeight;
                         this.imageData = Marshal.AllocHGlobal(this.imageSize);
-                        // Depths other than 1, 3 or 4 return before a Bitmap is built, but the
-                        // size fields and buffer have already been replaced.
+                        // Depths other than 1, 3 or 4 drop the image, whose buffer was just freed,
+                        // and return before a Bitmap is built.
                         switch (this.imageDepth)
                         {
                             case 3: // RGB
@@ -399,6 +397,7 @@ namespace CVTOOLSUtils
                                 this.setDefaultPalette();
                                 break;
                             default:
+                                this.image = null;
                                 return;
 
                         }
@@ -413,8 +412,8 @@ namespace CVTOOLSUtils
 
                         CopyMemory(bmdata.Scan0, (IntPtr)pdata, (uint)this.imageSize);
                         // Swaps bytes 0 and 2 of every pixel for any depth above 1, stepping by
-                        // the image depth.
-                        if (imageDepth > 1) this.invertComponents(bmdata.Scan0, this.imageWidth, this.imageHeight, this.imageStep);
+                        // the image depth, unless the data already has GDI+'s blue-first order.
+                        if (imageDepth > 1 && pix_format != cv_pixel_format.BGR_24 && pix_format != cv_pixel_format.BGRA_32) this.invertComponents(bmdata.Scan0, this.imageWidth, this.imageHeight, this.imageStep);
 
                         this.image.UnlockBits(bmdata);
                         // The palette is set again after every copy of 8-bit data, not only when
@@ -462,7 +461,8 @@ namespace CVTOOLSUtils
         /// <summary>
         /// The setter copies the given bitmap's pixels into the viewer's own buffer, so the
         /// caller's bitmap can be disposed afterwards. Setting an image clears edge data, and
-        /// setting null clears the image without freeing the buffer.
+        /// setting null clears the image without freeing the buffer. A pixel format that
+        /// GetImageDepth doesn't list throws an ArgumentException before the shown image is touched.
         /// </summary>
         public Bitmap Image
         {
@@ -484,6 +484,7 @@ namespace CVTOOLSUtils
 
                 Bitmap B = value;
                 int newDepth = GetImageDepth(B);
+                if (newDepth < 0) throw new ArgumentException("Pixel format not handled: " + B.PixelFormat);
                 if (B.Width != this.imageWidth || B.Height != this.imageHeight || newDepth != this.imageDepth)
                 {
                     // first free previously allocated memory.
@@ -515,6 +516,7 @@ namespace CVTOOLSUtils
                 CopyMemory(this.imageData, b.Scan0, (uint)this.imageSize);
                 B.UnlockBits(b);
 
+                if (this.image != null) this.image.Dispose();
                 this.image = new Bitmap(this.imageWidth, this.imageHeight, this.imageStep, B.PixelFormat, this.imageData);
                 if (B.PixelFormat == PixelFormat.Format8bppIndexed) this.setDefaultPalette();
                 if (needFit) this.fitToControl();
@@ -560,11 +562,12 @@ namespace CVTOOLSUtils
         }
         /// <summary>
         /// Scales the image so it fits entirely inside the control, keeping its aspect ratio and
-        /// centring it along the other axis. Does nothing without an image.
+        /// centring it along the other axis. Does nothing without an image or while the control
+        /// has no area, as when its window is minimised.
         /// </summary>
         public void fitToControl()
         {
-            if (image == null) return;
+            if (image == null || this.Width == 0 || this.Height == 0) return;
             int controlWidth = this.Width;
             int controlHeight = this.Height;
             this.areaControl4Draw.Width = this.Width;
@@ -591,6 +594,7 @@ namespace CVTOOLSUtils
             }
 
             this.updateTransformations();
+            this.backbufferImage.Dispose();
             this.backbufferImage = new Bitmap(this.Width, this.Height);
             this.Refresh();
         }
@@ -727,6 +731,14 @@ namespace CVTOOLSUtils
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                if (this.image != null) this.image.Dispose();
+                this.edgePen.Dispose();
+                this.backbufferImage.Dispose();
+                if (this.imageData != IntPtr.Zero) Marshal.FreeHGlobal(this.imageData);
+                this.imageData = IntPtr.Zero;
             }
             base.Dispose(disposing);
         }
