@@ -545,16 +545,16 @@ namespace CVTOOLSUtils
             {
                 byte* ptr = (byte*)ptrdata.ToPointer();
                 byte* ptr_aux;
-                byte burst;
+                byte tmp;
 
                 for (int v = 0; v < height; v++)
                 {
                     ptr_aux = ptr + v * step; // byte pointer to next line
                     for (int u = 0; u < width; u++)
                     {
-                        burst = *ptr_aux;
+                        tmp = *ptr_aux;
                         *ptr_aux = *(ptr_aux + 2);
-                        *(ptr_aux + 2) = burst;
+                        *(ptr_aux + 2) = tmp;
                         ptr_aux += this.imageDepth;
                     }
                 }
@@ -573,14 +573,13 @@ namespace CVTOOLSUtils
             this.areaControl4Draw.Width = this.Width;
             this.areaControl4Draw.Height = this.Height;
 
-            // Despite their names, controlProportion is the height ratio and imageProportion is
-            // the width ratio. The smaller of the two becomes the scale.
-            float controlProportion = (float)controlHeight / (float)this.imageHeight;
-            float imageProportion = (float)controlWidth / (float)this.imageWidth;
+            // The smaller of the two scales is used, so the whole image fits.
+            float verticalScale = (float)controlHeight / (float)this.imageHeight;
+            float horizontalScale = (float)controlWidth / (float)this.imageWidth;
 
-            if (imageProportion < controlProportion) // we fit horizontally
+            if (horizontalScale < verticalScale) // we fit horizontally
             {
-                this.conversionScale = imageProportion;
+                this.conversionScale = horizontalScale;
                 this.T_offsetImageToControl[0] = 0.0;
                 // For example, a 400x300 control with a 200x100 image gives scale 2 and a vertical
                 // offset of 0.5 * (300 - 200) = 50.
@@ -588,7 +587,7 @@ namespace CVTOOLSUtils
             }
             else                                    // we fit vertically
             {
-                this.conversionScale = controlProportion;
+                this.conversionScale = verticalScale;
                 this.T_offsetImageToControl[0] = 0.5 * (controlWidth - this.conversionScale * this.imageWidth);
                 this.T_offsetImageToControl[1] = 0.0;
             }
@@ -616,12 +615,12 @@ namespace CVTOOLSUtils
             // transform the limit corner points to create the image region to draw
 
             double px = 0.0, py = 0.0;
-            double px1 = this.Width - 1, py2 = (int)this.Height - 1;
+            double px2 = this.Width - 1, py2 = this.Height - 1;
             double imXStart = 0.0, imYStart = 0.0;
             double imXEnd = 0.0, imYEnd = 0.0;
 
             CVMath.MATHTransformPoint(ref imXStart, ref imYStart, px, py, this.H_controlToImageCoords);
-            CVMath.MATHTransformPoint(ref imXEnd, ref imYEnd, px1, py2, this.H_controlToImageCoords);
+            CVMath.MATHTransformPoint(ref imXEnd, ref imYEnd, px2, py2, this.H_controlToImageCoords);
             this.portionImage2Draw.X = (float)imXStart;
             this.portionImage2Draw.Y = (float)imYStart;
             // One control pixel in image units (1 / scale) is added so that the width covers the
