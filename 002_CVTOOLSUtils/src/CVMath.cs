@@ -158,8 +158,7 @@ namespace CVTOOLSUtils
         /// </summary>
         public static double point_line_dist(double lx, double ly, double lvx, double lvy, double px, double py)
         {
-            double dist = Math.Abs((px - lx) * (-lvy) + (py - ly) * lvx);
-            return dist;
+            return Math.Abs((px - lx) * (-lvy) + (py - ly) * lvx);
         }
 
     }

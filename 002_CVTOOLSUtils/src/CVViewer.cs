@@ -163,13 +163,11 @@ namespace CVTOOLSUtils
                     if (!this.zoomEnabled) break;
                     // Each key step changes scale by a factor of 1.2; '-' is the exact inverse of
                     // '+'.
-                    double new_scale = this.conversionScale * 1.2;
-                    performZoom(new_scale);
+                    performZoom(this.conversionScale * 1.2);
                     break;
                 case '-':
                     if (!this.zoomEnabled) break;
-                    double new_scale1 = this.conversionScale / 1.2;
-                    performZoom(new_scale1);
+                    performZoom(this.conversionScale / 1.2);
                     break;
                 case 'f':
                     fitToControl();
@@ -482,10 +480,9 @@ namespace CVTOOLSUtils
 
                 bool needFit = false;
 
-                Bitmap B = value;
-                int newDepth = GetImageDepth(B);
-                if (newDepth < 0) throw new ArgumentException("Pixel format not handled: " + B.PixelFormat);
-                if (B.Width != this.imageWidth || B.Height != this.imageHeight || newDepth != this.imageDepth)
+                int newDepth = GetImageDepth(value);
+                if (newDepth < 0) throw new ArgumentException("Pixel format not handled: " + value.PixelFormat);
+                if (value.Width != this.imageWidth || value.Height != this.imageHeight || newDepth != this.imageDepth)
                 {
                     // first free previously allocated memory.
                     if (this.imageData != IntPtr.Zero)
@@ -493,8 +490,8 @@ namespace CVTOOLSUtils
                         Marshal.FreeHGlobal(this.imageData);
                     }
 
-                    this.imageWidth = B.Width;
-                    this.imageHeight = B.Height;
+                    this.imageWidth = value.Width;
+                    this.imageHeight = value.Height;
                     this.imageDepth = newDepth;
                     // Rounds the row size up to a multiple of 4 bytes, as GDI+ stride requires.
                     // For example, width 5 at depth 3 is 15 bytes, padded to 16.
@@ -510,15 +507,15 @@ namespace CVTOOLSUtils
                     this.imageData = Marshal.AllocHGlobal(this.imageSize);
                     needFit = true;
                 }
-                BitmapData b = B.LockBits(new Rectangle(0, 0, this.imageWidth, this.imageHeight), ImageLockMode.ReadOnly, B.PixelFormat);
+                BitmapData b = value.LockBits(new Rectangle(0, 0, this.imageWidth, this.imageHeight), ImageLockMode.ReadOnly, value.PixelFormat);
                 // The copy length is this viewer's size, so the source bitmap's stride must equal
                 // the computed imageStep.
                 CopyMemory(this.imageData, b.Scan0, (uint)this.imageSize);
-                B.UnlockBits(b);
+                value.UnlockBits(b);
 
                 if (this.image != null) this.image.Dispose();
-                this.image = new Bitmap(this.imageWidth, this.imageHeight, this.imageStep, B.PixelFormat, this.imageData);
-                if (B.PixelFormat == PixelFormat.Format8bppIndexed) this.setDefaultPalette();
+                this.image = new Bitmap(this.imageWidth, this.imageHeight, this.imageStep, value.PixelFormat, this.imageData);
+                if (value.PixelFormat == PixelFormat.Format8bppIndexed) this.setDefaultPalette();
                 if (needFit) this.fitToControl();
                 this.Refresh();
             }
@@ -638,7 +635,7 @@ namespace CVTOOLSUtils
             StringFormat drawFormat = new StringFormat();
             drawFormat.Alignment = StringAlignment.Center;
             drawFormat.LineAlignment = StringAlignment.Center;
-            Rectangle r = new Rectangle(0, 0, (int)this.areaControl4Draw.Width, (int)(2 * font_size));
+            Rectangle r = new Rectangle(0, 0, (int)this.areaControl4Draw.Width, 2 * font_size);
             g.DrawString(message, new Font(font_name, font_size), drawBrush, r, drawFormat);
         }
         private delegate void RefreshDelegate();
