@@ -382,6 +382,7 @@ namespace CVTOOLSUtils
                         this.imageStep = imstep;
                         this.imageSize = this.imageStep * this.imageHeight;
                         this.imageData = Marshal.AllocHGlobal(this.imageSize);
+                        if (this.image != null) this.image.Dispose();
                         // Depths other than 1, 3 or 4 drop the image, whose buffer was just freed,
                         // and return before a Bitmap is built.
                         switch (this.imageDepth)
